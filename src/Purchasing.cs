@@ -107,6 +107,10 @@ public class Purchasing : MonoBehaviour, IStoreListener
     }
 	}
 
+  public void RestorePurchases() {
+    extensionProvider.GetExtension<IAppleExtensions>().RestoreTransactions(OnTransactionsRestored);
+  }
+
   private void OnTransactionsRestored(bool success) {
     Debug.Log("Transactions restored " + success.ToString());
     if(storeController != null) {
