@@ -58,6 +58,7 @@ public static class Scenes
         Camera camera = Add<Camera>("Camera_Puzzle");
         camera.gameObject.tag = "MainCamera";
         camera.gameObject.AddComponent<VignetteAndChromaticAberration>();
+        camera.fieldOfView = 35f;
         camera.transform.position = position;
     }
 

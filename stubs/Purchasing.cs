@@ -1,6 +1,6 @@
 // Stand-in for the billing service (UnityEngine.Purchasing) and its codeless IAP button. The store
 // answers unpaid: no product has a receipt and every purchase fails. Only a test's own call to
-// UnityPurchasing.GrantForTest makes a product owned.
+// UnityPurchasing.SetOwnedForTest makes a product owned.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,8 +70,12 @@ namespace UnityEngine.Purchasing
     {
         internal static readonly HashSet<string> owned = new HashSet<string>();
 
-        /// <summary>For tests only: the store now holds a receipt for the product.</summary>
-        public static void GrantForTest(string productId) => owned.Add(productId);
+        /// <summary>For tests only: the store holds a receipt for the product, or no longer does.</summary>
+        public static void SetOwnedForTest(string productId, bool isOwned)
+        {
+            if (isOwned) owned.Add(productId);
+            else owned.Remove(productId);
+        }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
