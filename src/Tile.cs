@@ -28,7 +28,7 @@ public class Tile : MonoBehaviour
     public Tile tilePair;
     // Where a directional tile sends the rabbit.
     public TileCollider.enumDirection direction;
-    private TileCollider.enumDirection startDirection;
+    private TileCollider.enumDirection enumStartDirection;
     private Material matWell;
 
     // A quarter turn clockwise from UP, DOWN, LEFT and RIGHT.
@@ -43,7 +43,7 @@ public class Tile : MonoBehaviour
     void Awake()
     {
         tileType = (enumType)System.Enum.Parse(typeof(enumType), gameObject.tag.ToUpper());
-        startDirection = direction;
+        enumStartDirection = direction;
         matWell = GetComponent<MeshRenderer>().material;
     }
 
@@ -191,6 +191,6 @@ public class Tile : MonoBehaviour
         bActivated = false;
         goGrass.SetActive(false);
         ShowArrows(false);
-        direction = startDirection;
+        direction = enumStartDirection;
     }
 }
