@@ -202,11 +202,13 @@ public static class Scenes
         well1.tilePair = well2;
         well2.tilePair = well1;
 
-        Add<MeshRenderer>("Flower", null).enabled = false;
-        GameObject.Find("Flower").tag = "winner";
-        GameObject goTree = Make("Tree");
-        goTree.tag = "winner";
-        goTree.AddComponent<MeshRenderer>().enabled = false;
-        Make("Bird", goTree.transform, false);
+        MeshRenderer flower = Add<MeshRenderer>("Flower");
+        MeshRenderer tree = Add<MeshRenderer>("Tree");
+        Make("Bird", tree.transform, false);
+        foreach (MeshRenderer winner in new[] { flower, tree })
+        {
+            winner.enabled = false;
+            winner.gameObject.tag = "winner";
+        }
     }
 }
