@@ -35,6 +35,9 @@ namespace UnityEngine
         public static void Start(string scene)
         {
             objects.Clear();
+            destroyed.Clear();
+            sPendingScene = null;
+            Input.touches.Clear();
             invokes.Clear();
             overlaps.Clear();
             LeanTween.tweens.Clear();
