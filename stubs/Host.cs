@@ -120,17 +120,22 @@ namespace UnityEngine
             List<Collider> colliders = Colliders();
             for (int i = 0; i < colliders.Count; i++)
             {
-                foreach (Collider b in colliders.Skip(i + 1).Where(b => colliders[i].isTrigger || b.isTrigger))
+                Collider a = colliders[i];
+                foreach (Collider b in colliders.Skip(i + 1).Where(b => a.isTrigger || b.isTrigger))
                 {
-                    Collider a = colliders[i];
                     if (!a.Overlaps(b)) overlaps.Remove((a, b));
                     else if (overlaps.Add((a, b)))
                     {
-                        foreach (MonoBehaviour behaviour in a.gameObject.components.OfType<MonoBehaviour>().ToList()) Send(behaviour, "OnTriggerEnter", b);
-                        foreach (MonoBehaviour behaviour in b.gameObject.components.OfType<MonoBehaviour>().ToList()) Send(behaviour, "OnTriggerEnter", a);
+                        TriggerEnter(a, b);
+                        TriggerEnter(b, a);
                     }
                 }
             }
+        }
+
+        static void TriggerEnter(Collider collider, Collider other)
+        {
+            foreach (MonoBehaviour behaviour in collider.gameObject.components.OfType<MonoBehaviour>().ToList()) Send(behaviour, "OnTriggerEnter", other);
         }
 
         static void DestroyPending()

@@ -210,8 +210,8 @@ namespace UnityEngine
         public static void Save() => File.WriteAllLines(sFile, Prefs.Select(kv => kv.Key + "=" + kv.Value));
 
         static string Get(string key) => Prefs.TryGetValue(key, out string value) ? value : null;
-        public static int GetInt(string key, int defaultValue = 0) => Get(key) == null ? defaultValue : int.Parse(Get(key), CultureInfo.InvariantCulture);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key) == null ? defaultValue : float.Parse(Get(key), CultureInfo.InvariantCulture);
+        public static int GetInt(string key, int defaultValue = 0) => Get(key) is string value ? int.Parse(value, CultureInfo.InvariantCulture) : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => Get(key) is string value ? float.Parse(value, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key) ?? defaultValue;
         public static void SetInt(string key, int value) => Prefs[key] = value.ToString(CultureInfo.InvariantCulture);
         public static void SetFloat(string key, float value) => Prefs[key] = value.ToString(CultureInfo.InvariantCulture);

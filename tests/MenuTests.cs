@@ -6,6 +6,7 @@ using Xunit;
 public class MenuTests : GameTest
 {
     static bool Shown(GameObject button, string state) => button.transform.FindChild(state).gameObject.activeSelf;
+    static GameObject StorePanel => Find("Managers").transform.FindChild("StorePanel").gameObject;
 
     [Theory]
     [InlineData(3, "Level0-3")]
@@ -154,7 +155,7 @@ public class MenuTests : GameTest
     public void TheUnpaidStoreMakesTheDemoAndItsPurchaseFails()
     {
         OpenTitle();
-        GameObject goStore = Find("Managers").transform.FindChild("StorePanel").gameObject;
+        GameObject goStore = StorePanel;
         sm.OpenUI(goStore);
         Assert.Equal(GameManager.enumBuildType.DEMO, gm.CurrentBuild);
         Assert.True(sm.goUnlocker.activeSelf && Find("UnlockButton").activeSelf && Find("AssetLoader").activeSelf);
@@ -177,7 +178,7 @@ public class MenuTests : GameTest
     public void ARestoredPurchaseMakesTheFullGame()
     {
         OpenTitle();
-        GameObject goStore = Find("Managers").transform.FindChild("StorePanel").gameObject;
+        GameObject goStore = StorePanel;
         sm.OpenUI(goStore);
         UnityPurchasing.SetOwnedForTest("unlock_all_chapters", true);
         goStore.GetComponent<Purchasing>().RestorePurchases();
@@ -190,7 +191,7 @@ public class MenuTests : GameTest
     {
         Saved(1, 10);
         OpenTitle();
-        sm.OpenUI(Find("Managers").transform.FindChild("StorePanel").gameObject);
+        sm.OpenUI(StorePanel);
         PlayStage(1, 10);
         Win();
         Assert.True(sm.goSteamPanel.activeSelf && gm.bGameOver && !sm.goBtnNext.activeSelf);
