@@ -878,9 +878,9 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Only a touch that ends is handled, and only on the puzzle UI while not game over; the hit
-    /// object is expected to carry a Tile.
+    /// object is expected to carry a Tile. Read once a frame, as the touch's phase lasts one frame.
     /// </summary>
-    void FixedUpdate()
+    void Update()
     {
         if (Input.touchCount > 0)
         {
@@ -1003,10 +1003,5 @@ public class GameManager : MonoBehaviour
     public void UpdateLatestStage(int nVal)
     {
         nLatestStage = nVal;
-    }
-    
-    // Update is called once per frame
-    void Update () {
-
     }
 }

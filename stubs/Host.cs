@@ -1,6 +1,6 @@
 // Stand-in for the engine's player loop: the host part that lets a program play the engine. It
-// keeps the objects, builds scenes by name, wakes and starts behaviours, steps frames (triggers,
-// FixedUpdate, Update, invokes, tweens, destroys) and puts a finger's tap or a UI click.
+// keeps the objects, builds scenes by name, wakes and starts behaviours, steps frames (fixed steps
+// of triggers and FixedUpdate, Update, invokes, tweens, destroys) and puts a finger's tap or a UI click.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,8 +11,11 @@ namespace UnityEngine
 {
     public static class Host
     {
-        public const float deltaTime = 0.02f;
+        // A frame's time, settable for another frame rate; physics steps stay fixedDeltaTime apart.
+        public static float deltaTime = 0.02f;
+        public const float fixedDeltaTime = 0.02f;
         public static float time;
+        static float fixedTime;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly HashSet<GameObject> destroyed = new HashSet<GameObject>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
@@ -41,7 +44,8 @@ namespace UnityEngine
             invokes.Clear();
             overlaps.Clear();
             LeanTween.tweens.Clear();
-            time = 0f;
+            deltaTime = 0.02f;
+            time = fixedTime = 0f;
             Build(scene);
         }
 
@@ -99,8 +103,12 @@ namespace UnityEngine
                 behaviour.bStarted = true;
                 Send(behaviour, "Start");
             }
-            Triggers();
-            foreach (MonoBehaviour behaviour in Behaviours().Where(b => b.enabled)) Send(behaviour, "FixedUpdate");
+            // Each physics step due by now: none on some frames, several on others.
+            for (; fixedTime + fixedDeltaTime <= time + 0.0001f; fixedTime += fixedDeltaTime)
+            {
+                Triggers();
+                foreach (MonoBehaviour behaviour in Behaviours().Where(b => b.enabled)) Send(behaviour, "FixedUpdate");
+            }
             foreach (MonoBehaviour behaviour in Behaviours().Where(b => b.enabled)) Send(behaviour, "Update");
             Input.touches.Clear();
             // A due invoke runs at most once a frame.

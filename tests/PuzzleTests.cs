@@ -10,11 +10,16 @@ public class PuzzleTests : GameTest
         PlayStage(1, 1);
     }
 
-    [Fact]
-    public void TapSummonsTheRabbitThenHopsItOntoANeighbour()
+    [Theory]
+    [InlineData(0.02f)]
+    [InlineData(0.01f)] // every other frame has no physics step
+    [InlineData(0.05f)] // frames of two or three physics steps
+    public void TapSummonsTheRabbitThenHopsItOntoANeighbour(float frameTime)
     {
+        Host.deltaTime = frameTime;
         Tap("P0");
         Assert.True(gm.goRabbit.activeSelf);
+        Assert.Single(gm.asSFX.played, "rabbit_summon");
         Assert.Equal(0f, Rabbit.x);
         Assert.False(gm.Started());
         Assert.True(Arrow("P0", RIGHT) && Arrow("P0", UP) && !Arrow("P0", LEFT));
