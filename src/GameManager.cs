@@ -92,6 +92,7 @@ public class GameManager : MonoBehaviour
     private bool bZoom;
     private bool bZoomIn;
     private bool bZoomOut;
+    private bool bRevertAfterWin;
     private float fMaxZoomIn;
     private float fMaxZoomOut;
     public GameObject goBtnZoomIn;
@@ -187,6 +188,7 @@ public class GameManager : MonoBehaviour
             {
                 FinishCurrentStage();
                 SelectionManager.instance.goBtnNext.SetActive(true);
+                falpha = 0;
                 InvokeRepeating("ShowNextButton", 0f, 0.01f);
             }
             asAmbient.PlayOneShot(acWinner);
@@ -196,6 +198,7 @@ public class GameManager : MonoBehaviour
             FinishCurrentStage();
             SelectionManager.instance.goBtnNext.SetActive(true);
             asAmbient.PlayOneShot(acWinner);
+            falpha = 0;
             InvokeRepeating("ShowNextButton", 0f, 0.01f);
         }
     }
@@ -344,8 +347,9 @@ public class GameManager : MonoBehaviour
         else
         {
             // In the demo build after a win the stop condition is vignette intensity, because
-            // ShowGameOver did not raise blur in that case; the store panel fades with it.
-            if (!bGameEnd)
+            // ShowGameOver did not raise blur in that case; the store panel fades with it. GameReset
+            // has cleared bGameEnd by now, so it kept whether the game over followed a win.
+            if (!bRevertAfterWin)
             {
                 if (PuzzleCam.GetComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>().blur >= fDefaultBlur)
                 {
@@ -395,7 +399,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void ShowGameOver()
     {
-        falpha = 0.01f;
+        float falpha = 0.01f;
         falpha2 = 0.03f;
         // From 0.036 the vignette needs about 37 ticks to pass 0.4, roughly 1.1 s.
         if (PuzzleCam.GetComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>().intensity < 0.4f)
@@ -810,6 +814,7 @@ public class GameManager : MonoBehaviour
             prevTileSelected = null;
             originTileSelected = null;
             bGameStart = false;
+            bRevertAfterWin = bGameEnd;
             bGameEnd = false;
             bZoomFinished = false;
             bFirstChain = true;

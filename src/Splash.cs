@@ -32,8 +32,6 @@ public class Splash : MonoBehaviour
         goPublishers.GetComponent<CanvasGroup>().alpha = 0f;
         CancelInvoke("RemovePublishers");
         InvokeRepeating("FadeInIxtavo", 0f, 0.01f);
-        // Fires once after a second; the scene load ends the repeat, so the fade may be cut short.
-        InvokeRepeating("InitializeScene", 1f, 15f);
     }
 
 
@@ -43,6 +41,8 @@ public class Splash : MonoBehaviour
         if (goIxtavo.GetComponent<CanvasGroup>().alpha >= 1f)
         {
             CancelInvoke("FadeInIxtavo");
+            // The saved chapter loads once the logo is fully shown.
+            InitializeScene();
         }
     }
 
