@@ -12,7 +12,7 @@ namespace UnityEngine
     public static class Host
     {
         // A frame's time, settable for another frame rate; physics steps stay fixedDeltaTime apart.
-        public static float deltaTime = 0.02f;
+        public static float deltaTime = fixedDeltaTime;
         public const float fixedDeltaTime = 0.02f;
         public static float time;
         static float fixedTime;
@@ -44,7 +44,7 @@ namespace UnityEngine
             invokes.Clear();
             overlaps.Clear();
             LeanTween.tweens.Clear();
-            deltaTime = 0.02f;
+            deltaTime = fixedDeltaTime;
             time = fixedTime = 0f;
             Build(scene);
         }
